@@ -17,6 +17,7 @@ namespace KNmHConcBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmHConcWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKNmHConcWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmHConcWCF/AS_GetParams", ReplyAction="http://kactus/IKNmHConcWCF/AS_GetParamsResponse")]

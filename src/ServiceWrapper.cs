@@ -1,0 +1,22 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Opens a session channel of T to the application server: valueA is the server's host name,
+    /// valueB its port, and the service is at net.tcp://{valueA}:{valueB}/{T's name without its I}.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        public T Channel { get; private set; }
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            string servicio = typeof(T).Name.Substring(1);
+            EndpointAddress direccion = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + servicio);
+            ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), direccion);
+            TiposConocidos.Aplicar(fabrica.Endpoint.Contract);
+            Channel = fabrica.CreateChannel();
+        }
+    }
+}
