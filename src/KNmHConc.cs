@@ -44,8 +44,8 @@ namespace KNmHConcBD
             // Reconnection depends on Set_Appserver and ProgramLogin having run once before,
             // because it rebuilds the channel from the stored g_valueA/g_valueB and logs in again
             // with the last g_data_in. Only a login result of 1 counts as failure here.
-            // ProgramLogin turns communication and timeout errors into a result of 0, so those do
-            // not throw at this point.
+            // ProgramLogin turns communication and timeout errors into a result of 1 as well, so
+            // those throw at this point too.
             Set_Appserver(g_valueA, g_valueB);
             if ( ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -403,13 +403,13 @@ namespace KNmHConcBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {

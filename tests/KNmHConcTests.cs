@@ -164,7 +164,7 @@ public class KNmHConcTests : IDisposable
         string error;
         Login("ana");
         servidor.Close();
-        Assert.Equal(0, Login("ana", out salida, out error));
+        Assert.Equal(1, Login("ana", out salida, out error));
         Assert.NotEmpty(error);
         servidor = ServidorKNmHConc.Abrir(puerto);
         Kactus.Set_Appserver("localhost", puerto.ToString());
