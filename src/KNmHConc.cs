@@ -338,11 +338,12 @@ namespace KNmHConcBD
         #region IKNmHConc Members
 
         /// <summary>
-        /// Stores both values so InicializaServer can rebuild the channel later. Each call replaces
-        /// the current channel in com.
+        /// Stores both values so InicializaServer can rebuild the channel later. Each call releases
+        /// the current channel in com, as Dispose does, and replaces it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
+            Dispose();
             g_valueA = valueA;
             g_valueB = valueB;
             ServiceWrapper<IKNmHConcWCF> clientservicio = new ServiceWrapper<IKNmHConcWCF>(valueA, valueB);

@@ -5,6 +5,7 @@ namespace KactusDiscovery
     /// <summary>
     /// Opens a session channel of T to the application server: valueA is the server's host name,
     /// valueB its port, and the service is at net.tcp://{valueA}:{valueB}/{T's name without its I}.
+    /// The factory is released when its channel is closed or aborted.
     /// </summary>
     public class ServiceWrapper<T>
     {
@@ -17,6 +18,7 @@ namespace KactusDiscovery
             ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), direccion);
             TiposConocidos.Aplicar(fabrica.Endpoint.Contract);
             Channel = fabrica.CreateChannel();
+            ((ICommunicationObject)Channel).Closed += delegate { fabrica.Abort(); };
         }
     }
 }
