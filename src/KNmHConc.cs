@@ -28,8 +28,8 @@ namespace KNmHConcBD
         private Object g_data_out;
         private String g_Txterror;
 
-        private String g_valueA;
-        private String g_valueB;
+        private String g_Servidor;
+        private String g_Puerto;
 
         public KNmHConc()
         {
@@ -42,11 +42,11 @@ namespace KNmHConcBD
         private void InicializaServer()
         {
             // Reconnection depends on Set_Appserver and ProgramLogin having run once before,
-            // because it rebuilds the channel from the stored g_valueA/g_valueB and logs in again
+            // because it rebuilds the channel from the stored g_Servidor/g_Puerto and logs in again
             // with the last g_data_in. Only a login result of 1 counts as failure here.
             // ProgramLogin turns communication and timeout errors into a result of 1 as well, so
             // those throw at this point too.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Puerto);
             if ( ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -341,12 +341,12 @@ namespace KNmHConcBD
         /// Stores both values so InicializaServer can rebuild the channel later. Each call releases
         /// the current channel in com, as Dispose does, and replaces it.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
             Dispose();
-            g_valueA = valueA;
-            g_valueB = valueB;
-            ServiceWrapper<IKNmHConcWCF> clientservicio = new ServiceWrapper<IKNmHConcWCF>(valueA, valueB);
+            g_Servidor = servidor;
+            g_Puerto = puerto;
+            ServiceWrapper<IKNmHConcWCF> clientservicio = new ServiceWrapper<IKNmHConcWCF>(servidor, puerto);
             com = clientservicio.Channel;
         }
 
