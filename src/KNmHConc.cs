@@ -346,8 +346,7 @@ namespace KNmHConcBD
             Dispose();
             g_Servidor = servidor;
             g_Puerto = puerto;
-            ServiceWrapper<IKNmHConcWCF> clientservicio = new ServiceWrapper<IKNmHConcWCF>(servidor, puerto);
-            com = clientservicio.Channel;
+            com = new ServiceWrapper<IKNmHConcWCF>(servidor, puerto).Channel;
         }
 
         private void
@@ -468,9 +467,7 @@ namespace KNmHConcBD
         {
             try
             {
-                DateTime resultado;
-                resultado = com.BuscarFechaServidor();
-                return resultado;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -549,10 +546,7 @@ namespace KNmHConcBD
             try
             {
                 object[] dataIN = ((object[])pDataIN);
-                int resultado;
-
-                resultado = com.GenerarRMT(dataIN);
-                return resultado;
+                return com.GenerarRMT(dataIN);
             }
             catch (FaultException e)
             {
